@@ -78,7 +78,7 @@ public class UnitHandler : MonoBehaviour
             if (OnEveryoneDied != null) OnEveryoneDied();
         }
         // play SFX
-        this.audio.PlayOneShot(DeathSound);
+        GetComponent<AudioSource>().PlayOneShot(DeathSound);
 
         units.Remove(unit);
         deadUnits.Add(unit);
