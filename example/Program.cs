@@ -78,7 +78,7 @@ public class Scene
     /// </summary>
     public static void Run()
     {
-        for (int frame = 0; frame < 10000 && (frame == 0 || !Engine.Idle); frame++) Engine.Frame();
+        for (int frame = 0; frame < 10000 && !Engine.Idle; frame++) Engine.Frame();
     }
 
     public void Print()
