@@ -36,6 +36,8 @@ public class ClickGridMovement : MonoBehaviour
     }
     private IEnumerator RectMove(Vector3 destination)
     {
+        // An interrupted move ends and reports first, so the two never move the unit at once.
+        while (interrupted) yield return null;
         movementInProgress = true;
         
         Vector3 moveVector = destination - _transform.position;
@@ -76,13 +78,14 @@ public class ClickGridMovement : MonoBehaviour
             
             yield return StartCoroutine(MoveTo(target,distance));
 
-            int move = moveVector.x < 0 ? -1 : 1;
+            float move = moveVector.x < 0 ? -1 * distance : 1 * distance;
             _transform.position = new Vector3(destination.x - move, _transform.position.y, transform.position.z );
         }
         
         
         movementInProgress = false;
         OnMoveCompleted?.Invoke(interrupted);
+        interrupted = false;
     }
 
     private IEnumerator MoveTo(Vector3 destination,float threshold)

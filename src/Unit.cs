@@ -50,10 +50,12 @@ public class Unit : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Subscribes to the target's death so an arrival after it died finds target null.
+    /// Subscribes to the target's death so an arrival after it died finds target null; the previous
+    /// target's death no longer counts.
     /// </summary>
     public void MoveToAndPerformAction(Unit _target)
     {
+        if (target != null) target.GetComponent<HealthController>().OnDeath -= TargetDied;
         target = _target;
 
         HealthController hController = target.GetComponent<HealthController>();

@@ -71,6 +71,18 @@ public class GameTests
         Assert.Equal(1, Health(2).health);
         Command("a,b");
         Assert.Equal(3, Health(1).health);
+
+        // A new command mid-walk replaces the old one, and the old target's death leaves the new one alone.
+        scene.hud.SubmitCommand("a,1");
+        Engine.Frame();
+        scene.hud.SubmitCommand("a,2");
+        Engine.Frame();
+        Health(2).ApplyDamage(1, null);
+        Scene.Run();
+        Assert.Equal((5f, 2f), Cell(scene.units[0]));
+        Assert.Equal(2, Health(3).health);
+        Command("a,2");
+        Assert.Equal(1, Health(3).health);
     }
 
     [Fact]
@@ -165,7 +177,7 @@ public class GameTests
     }
 
     [Fact]
-    public void MovesEndOneCellShortOnTheApproachSide()
+    public void MovesEndTheSetDistanceShortOnTheApproachSide()
     {
         ClickGridMovement movement = scene.units[0].GetComponent<ClickGridMovement>();
         int completed = 0;
@@ -180,6 +192,10 @@ public class GameTests
         movement.MoveToTarget(new Vector3(0, 0, -4));
         Scene.Run();
         Assert.Equal((-1f, -4f), Cell(scene.units[0]));
+        movement.SetDistance(2);
+        movement.MoveToTarget(new Vector3(4, 0, -6));
+        Scene.Run();
+        Assert.Equal((2f, -6f), Cell(scene.units[0]));
     }
 
     #endregion
